@@ -42,6 +42,58 @@ namespace NexusSpace.Tests
             return File;
         }
 
+        /// <summary>
+        /// A folder whose saved state registers the applications Names, with their files.
+        /// </summary>
+        public static string Registered(params string[] Names)
+        {
+            string Folder = NewFolder();
+            using (Program.start(Folder))
+            {
+                foreach (string Name in Names)
+                {
+                    AddApplication(Nexus.Instance, Name);
+                    ApplicationDefinition AppDef = new ApplicationDefinition(Nexus.Session, Nexus.Instance, Nexus.DBGUIApp);
+                    AppDef.setID("AppDef.Interface." + Name);
+                    AppDef.ApplicationName = Name;
+                    AppDef.Dll = Name + ".dll";
+                    Nexus.Instance.Context.save(AppDef);
+                }
+                Nexus.Instance.save();
+            }
+            return Folder;
+        }
+
+        /// <summary>
+        /// The start on Folder, with the Application Manager shown.
+        /// </summary>
+        public static frmApplicationManager Start(string Folder)
+        {
+            frmApplicationManager Manager = Program.start(Folder);
+            Manager.Show();
+            return Manager;
+        }
+
+        public static StructureViewCtrl Tree(frmApplicationManager Manager, string Name)
+        {
+            return Get<StructureViewCtrl>(Manager, Name);
+        }
+
+        public static StructureNode Node(StructureViewCtrl Tree, string Text)
+        {
+            return Nodes(Tree).Find(N => N.Text == Text);
+        }
+
+        /// <summary>
+        /// A click on the application's row, then New link, answered with the target application and
+        /// both relation names.
+        /// </summary>
+        public static void NewLink(frmApplicationManager Manager, string Source, string Target, string SourceName, string TargetName)
+        {
+            Tree(Manager, "tvApplications").setActiveNode(Node(Tree(Manager, "tvApplications"), Source));
+            using (new Dialogs(Choose(Target), Type(SourceName), Type(TargetName))) Click(Manager, "NewLink");
+        }
+
         public static T Get<T>(object Owner, string Field)
         {
             return (T)Owner.GetType().GetField(Field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Owner);

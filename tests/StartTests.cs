@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ApplicationSupport;
 using Xunit;
 using static NexusSpace.Tests.Helpers;
 
@@ -10,21 +9,9 @@ namespace NexusSpace.Tests
         [Fact]
         public void StartListsTheApplicationsSavedInItsFolder()
         {
-            string Folder = NewFolder();
-            using (frmApplicationManager First = Program.start(Folder))
+            using (frmApplicationManager Manager = Start(Registered("Sales")))
             {
-                AddApplication(Nexus.Instance, "Sales");
-                ApplicationDefinition AppDef = new ApplicationDefinition(Nexus.Session, Nexus.Instance, Nexus.DBGUIApp);
-                AppDef.setID("AppDef.Interface.Sales");
-                AppDef.ApplicationName = "Sales";
-                AppDef.Dll = "Sales.dll";
-                Nexus.Instance.Context.save(AppDef);
-                Nexus.Instance.save();
-            }
-            using (frmApplicationManager Manager = Program.start(Folder))
-            {
-                Manager.Show();
-                Assert.Equal(new List<string> { "Sales" }, Texts(Get<StructureView.StructureViewCtrl>(Manager, "tvApplications")));
+                Assert.Equal(new List<string> { "Sales" }, Texts(Tree(Manager, "tvApplications")));
                 Assert.NotNull(Nexus.Instance.getApplicationHelper("Sales"));
             }
         }

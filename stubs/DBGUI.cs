@@ -142,18 +142,28 @@ namespace DBGUI
             txtValue.Name = "txtValue";
             txtValue.Text = Value;
             txtValue.SetBounds(12, 32, 336, 22);
+            Controls.AddRange(new Control[] { lblPrompt, txtValue });
+            Button bttnOK = addButtons(this, 64);
+            bttnOK.DialogResult = DialogResult.OK;
+            AcceptButton = bttnOK;
+            DBGUIApp.Scheme.colorize(this);
+        }
+
+        /// <summary>
+        /// Adds OK and Cancel at the bottom right, from Top; Cancel closes the dialog. Returns OK.
+        /// </summary>
+        public static Button addButtons(System.Windows.Forms.Form Dialog, int Top)
+        {
             Button bttnOK = new Button();
             bttnOK.Text = "OK";
-            bttnOK.DialogResult = DialogResult.OK;
-            bttnOK.SetBounds(188, 64, 75, 26);
+            bttnOK.SetBounds(188, Top, 75, 26);
             Button bttnCancel = new Button();
             bttnCancel.Text = "Cancel";
             bttnCancel.DialogResult = DialogResult.Cancel;
-            bttnCancel.SetBounds(273, 64, 75, 26);
-            Controls.AddRange(new Control[] { lblPrompt, txtValue, bttnOK, bttnCancel });
-            AcceptButton = bttnOK;
-            CancelButton = bttnCancel;
-            DBGUIApp.Scheme.colorize(this);
+            bttnCancel.SetBounds(273, Top, 75, 26);
+            Dialog.Controls.AddRange(new Control[] { bttnOK, bttnCancel });
+            Dialog.CancelButton = bttnCancel;
+            return bttnOK;
         }
     }
 
@@ -241,13 +251,8 @@ namespace DBGUI
                     }
                     Row.Selected = Row.Checked = Selected.Contains(Item);
                 }
-                Button bttnOK = new Button();
-                bttnOK.Text = "OK";
-                bttnOK.SetBounds(188, 264, 75, 26);
-                Button bttnCancel = new Button();
-                bttnCancel.Text = "Cancel";
-                bttnCancel.DialogResult = DialogResult.Cancel;
-                bttnCancel.SetBounds(273, 264, 75, 26);
+                Dialog.Controls.Add(lvItems);
+                Button bttnOK = frmInput.addButtons(Dialog, 264);
                 ArrayList Chosen = new ArrayList();
                 bttnOK.Click += delegate
                 {
@@ -258,8 +263,6 @@ namespace DBGUI
                     }
                     if (!MustChoose || Chosen.Count > 0) Dialog.DialogResult = DialogResult.OK;
                 };
-                Dialog.Controls.AddRange(new Control[] { lvItems, bttnOK, bttnCancel });
-                Dialog.CancelButton = bttnCancel;
                 DBGUIApp.Scheme.colorize(Dialog);
                 if (Dialog.ShowDialog(Owner) != DialogResult.OK) return false;
                 Selected.Clear();

@@ -679,7 +679,8 @@ namespace NexusSpace
 
         /// <summary>
         /// Edits the SourceCaption of the active link in place. The node text is rebuilt only if
-        /// the edit is confirmed and the helper is found.
+        /// the edit is confirmed and the helper is found. Like the listing, it names the target
+        /// application under the source application, and the source application otherwise.
         /// </summary>
         private void bttnSourceCaption_Click(object sender, EventArgs e)
         {
@@ -689,7 +690,9 @@ namespace NexusSpace
                 frmTranslation frmToEdit = new frmTranslation(Session, DBGUIApp);
                 if (frmToEdit.edit(((ApplicationLink)SN.Tag).SourceCaption))
                 {
-                    ApplicationHelper appSource = Nexus.getApplicationHelper(((ApplicationLink)SN.Tag).TargetApplication);
+                    String Other = ((ApplicationLink)SN.Tag).SourceApplication;
+                    if (tvApplications.getActiveNode() == null || ((ApplicationDefinition)tvApplications.getActiveNode().Tag).getApplicationName().ToUpper() == Other.ToUpper()) Other = ((ApplicationLink)SN.Tag).TargetApplication;
+                    ApplicationHelper appSource = Nexus.getApplicationHelper(Other);
                     if (appSource != null)
                     {
                         String Caption = appSource.ApplicationName;
@@ -715,7 +718,9 @@ namespace NexusSpace
                 frmTranslation frmToEdit = new frmTranslation(Session, DBGUIApp);
                 if (frmToEdit.edit(((ApplicationLink)SN.Tag).TargetCaption))
                 {
-                    ApplicationHelper appTarget = Nexus.getApplicationHelper(((ApplicationLink)SN.Tag).TargetApplication);
+                    String Other = ((ApplicationLink)SN.Tag).SourceApplication;
+                    if (tvApplications.getActiveNode() == null || ((ApplicationDefinition)tvApplications.getActiveNode().Tag).getApplicationName().ToUpper() == Other.ToUpper()) Other = ((ApplicationLink)SN.Tag).TargetApplication;
+                    ApplicationHelper appTarget = Nexus.getApplicationHelper(Other);
                     if (appTarget != null)
                     {
                         String Caption = appTarget.ApplicationName;
@@ -978,8 +983,7 @@ namespace NexusSpace
 
                 ApplicationHelper AppHelper = null;
                 // If a helper with this name is already loaded, no node is added and the user is
-                // only told about the restart or the load failure. The early return also skips
-                // disposing the dialog.
+                // only told about the restart or the load failure.
                 foreach (ApplicationHelper appHelp in Nexus.Applications.Values)
                 {
                     if (appHelp.ApplicationName.ToUpper() == ApplicationName.ToUpper())
@@ -988,11 +992,13 @@ namespace NexusSpace
                         {
                             AppHelper = appHelp;
                             TimeoutMessageBox.Show("The changes will take place after restart of Nexus.");
+                            openFileDialog1.Dispose();
                             return;
                         }
                         else
                         {
                             TimeoutMessageBox.Show("Info: This Application could not be loaded!");
+                            openFileDialog1.Dispose();
                             return;
                         }
                     }

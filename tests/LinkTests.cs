@@ -125,6 +125,14 @@ namespace NexusSpace.Tests
                 Assert.Equal("Sold to", Link.SourceCaption.getTranslation());
                 Assert.Equal("Held", Link.TargetCaption.getTranslation());
                 Assert.Equal(new List<string> { "Stock (Sold to -> Held)" }, Texts(Tree(Manager, "tvLinks")));
+
+                // Listed under its target application, the link keeps naming its source application.
+                Tree(Manager, "tvApplications").setActiveNode(Node(Tree(Manager, "tvApplications"), "Stock"));
+                Click(Tree(Manager, "tvLinks"), 120, 2);
+                using (new Dialogs(Type("Sold"))) Click(Manager, "bttnSourceCaption_Click");
+                Assert.Equal(new List<string> { "Sales (Sold -> Held)" }, Texts(Tree(Manager, "tvLinks")));
+                using (new Dialogs(Type("Kept"))) Click(Manager, "bttnTargetCaption_Click");
+                Assert.Equal(new List<string> { "Sales (Sold -> Kept)" }, Texts(Tree(Manager, "tvLinks")));
             }
         }
 

@@ -595,30 +595,30 @@ namespace NexusSpace
             // The icon that shows Nexus.loadOnStartup gets IconID "LoadOnStartup", which is the ID
             // the icon-state handler maps to setLoadOnStartup. Picture and caption index 0 is
             // False and index 1 is True, matching StateIndex.
-            StructureStateIcon OpenOnStartup = new StructureStateIcon(Session);
-            OpenOnStartup.ZoomWhenActive = false;
-            OpenOnStartup.IconID = "LoadOnStartup";
-            BorderPicture Bmp = new BorderPicture(Session);
-            Bmp.Bmp = Resources.False.ToBitmap();
-            OpenOnStartup.Pictures.Add(Bmp);
-            Bmp = new BorderPicture(Session);
-            Bmp.Bmp = Resources.True.ToBitmap();
-            OpenOnStartup.Pictures.Add(Bmp);
-            OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
-            OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
-
-            // This icon gets IconID "OpenOnStartup" but is never added to a node in this method.
             StructureStateIcon LoadOnStartup = new StructureStateIcon(Session);
             LoadOnStartup.ZoomWhenActive = false;
-            LoadOnStartup.IconID = "OpenOnStartup";
-            Bmp = new BorderPicture(Session);
+            LoadOnStartup.IconID = "LoadOnStartup";
+            BorderPicture Bmp = new BorderPicture(Session);
             Bmp.Bmp = Resources.False.ToBitmap();
             LoadOnStartup.Pictures.Add(Bmp);
             Bmp = new BorderPicture(Session);
             Bmp.Bmp = Resources.True.ToBitmap();
             LoadOnStartup.Pictures.Add(Bmp);
-            LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
-            LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
+            LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
+            LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
+
+            // This icon gets IconID "OpenOnStartup" but is never added to a node in this method.
+            StructureStateIcon OpenOnStartup = new StructureStateIcon(Session);
+            OpenOnStartup.ZoomWhenActive = false;
+            OpenOnStartup.IconID = "OpenOnStartup";
+            Bmp = new BorderPicture(Session);
+            Bmp.Bmp = Resources.False.ToBitmap();
+            OpenOnStartup.Pictures.Add(Bmp);
+            Bmp = new BorderPicture(Session);
+            Bmp.Bmp = Resources.True.ToBitmap();
+            OpenOnStartup.Pictures.Add(Bmp);
+            OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
+            OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
 
             // The bar is fixed at 1 of 2. Only the label text changes per application, so it does
             // not show real progress.
@@ -646,18 +646,18 @@ namespace NexusSpace
                     node.Tag = APD;
                     node.SortKey = node.Text;
                   
-                    StructureStateIcon Shortcuts = (StructureStateIcon)OpenOnStartup.clone();
+                    StructureStateIcon StateIcon = (StructureStateIcon)LoadOnStartup.clone();
                     // Each node gets a clone, so toggling one application's state never changes
                     // the shared template or other nodes.
                     if (Nexus.loadOnStartup(APD.getApplicationName()))
                     {
-                        Shortcuts.StateIndex = 1;
+                        StateIcon.StateIndex = 1;
                     }
                     else
                     {
-                        Shortcuts.StateIndex = 0;
+                        StateIcon.StateIndex = 0;
                     }
-                    node.addIcon(Shortcuts);
+                    node.addIcon(StateIcon);
 
                     System.Drawing.Icon IC = Nexus.getIcon(APD.getApplicationName());
                     // Applications without their own icon fall back to the Nexus resource icon.
@@ -1012,44 +1012,44 @@ namespace NexusSpace
                 }
                 if (AppHelper != null)
                 {
-                    StructureStateIcon OpenOnStartup = new StructureStateIcon(Session);
-                    OpenOnStartup.ZoomWhenActive = false;
-                    OpenOnStartup.IconID = "LoadOnStartup";
-                    BorderPicture Bmp = new BorderPicture(Session);
-                    Bmp.Bmp = Resources.False.ToBitmap();
-                    OpenOnStartup.Pictures.Add(Bmp);
-                    Bmp = new BorderPicture(Session);
-                    Bmp.Bmp = Resources.True.ToBitmap();
-                    OpenOnStartup.Pictures.Add(Bmp);
-                    OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
-                    OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
-
                     StructureStateIcon LoadOnStartup = new StructureStateIcon(Session);
                     LoadOnStartup.ZoomWhenActive = false;
-                    LoadOnStartup.IconID = "OpenOnStartup";
-                    Bmp = new BorderPicture(Session);
+                    LoadOnStartup.IconID = "LoadOnStartup";
+                    BorderPicture Bmp = new BorderPicture(Session);
                     Bmp.Bmp = Resources.False.ToBitmap();
                     LoadOnStartup.Pictures.Add(Bmp);
                     Bmp = new BorderPicture(Session);
                     Bmp.Bmp = Resources.True.ToBitmap();
                     LoadOnStartup.Pictures.Add(Bmp);
-                    LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
-                    LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
+                    LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
+                    LoadOnStartup.Captions.Add(Nexus.Scheme.CaptionLoadOnStartup);
+
+                    StructureStateIcon OpenOnStartup = new StructureStateIcon(Session);
+                    OpenOnStartup.ZoomWhenActive = false;
+                    OpenOnStartup.IconID = "OpenOnStartup";
+                    Bmp = new BorderPicture(Session);
+                    Bmp.Bmp = Resources.False.ToBitmap();
+                    OpenOnStartup.Pictures.Add(Bmp);
+                    Bmp = new BorderPicture(Session);
+                    Bmp.Bmp = Resources.True.ToBitmap();
+                    OpenOnStartup.Pictures.Add(Bmp);
+                    OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
+                    OpenOnStartup.Captions.Add(Nexus.Scheme.CaptionOpenOnStartup);
 
                     StructureNode node = tvApplications.addNode(AppDef.getApplicationName(), false);
                     node.Tag = AppDef;
                     node.SortKey = node.Text;
 
-                    StructureStateIcon Shortcuts = (StructureStateIcon)OpenOnStartup.clone();
+                    StructureStateIcon StateIcon = (StructureStateIcon)LoadOnStartup.clone();
                     if (Nexus.loadOnStartup(AppDef.getApplicationName()))
                     {
-                        Shortcuts.StateIndex = 1;
+                        StateIcon.StateIndex = 1;
                     }
                     else
                     {
-                        Shortcuts.StateIndex = 0;
+                        StateIcon.StateIndex = 0;
                     }
-                    node.addIcon(Shortcuts);
+                    node.addIcon(StateIcon);
 
                     System.Drawing.Icon IC = Nexus.getIcon(AppHelper.ApplicationName);
                     if (IC == null) IC = (System.Drawing.Icon)Properties.Resources.Nexus;

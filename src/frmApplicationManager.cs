@@ -1199,18 +1199,18 @@ namespace NexusSpace
                                             }
                                             else
                                             {
-                                                bool Cancelled = false;
-                                                String SourceLinkname = InputBox.show("Enter RelationName in Sourcedirection", "New Link", AH.ApplicationName + "_" + SourceLS.ID, ref Cancelled, DBGUIApp);
-                                                // The flow continues only when InputBox returns
-                                                // Cancelled as true. The same flag then guards the
-                                                // second prompt at the check below.
-                                                if (!Cancelled) return;   
+                                                bool Confirmed = false;
+                                                String SourceLinkname = InputBox.show("Enter RelationName in Sourcedirection", "New Link", AH.ApplicationName + "_" + SourceLS.ID, ref Confirmed, DBGUIApp);
+                                                // The flow continues only when the first prompt is
+                                                // confirmed. The same flag then guards the second
+                                                // prompt at the check below.
+                                                if (!Confirmed) return;   
                                                 if (SourceLinkname == "") return;                                             
-                                                String TargetLinkname = InputBox.show("Enter RelationName in Targetdirection", "New Link", TargetAH.ApplicationName + "_" + TargetLS.ID, ref Cancelled, DBGUIApp);
-                                                // The link is built only when the second prompt also
-                                                // sets Cancelled and neither name is empty.
+                                                String TargetLinkname = InputBox.show("Enter RelationName in Targetdirection", "New Link", TargetAH.ApplicationName + "_" + TargetLS.ID, ref Confirmed, DBGUIApp);
+                                                // The link is built only when the second prompt is
+                                                // also confirmed and neither name is empty.
                                                 // Otherwise AL2 stays null and nothing is added.
-                                                if (Cancelled && TargetLinkname!="" && SourceLinkname!="")
+                                                if (Confirmed && TargetLinkname!="" && SourceLinkname!="")
                                                 {
                                                     // The table name is both names with spaces turned
                                                     // into underscores, upper-cased and joined with an

@@ -633,7 +633,7 @@ namespace NexusSpace
                 if (S is ApplicationDefinition)
                 {
                     ApplicationDefinition APD = (ApplicationDefinition)S;
-                    Nexus.ProgressDialog.lblText.Text = DBGUIApp.Scheme.CaptionDoLoad.getTranslation() + " ... " + Utilities.getFileNameWithoutExtension((object)APD.Dll);
+                    Nexus.ProgressDialog.lblText.Text = DBGUIApp.Scheme.CaptionDoLoad.getTranslation() + " ... " + Utilities.getFileNameWithoutExtension(APD.Dll);
                     Application.DoEvents();
                     bool Success = false;
                     // Helpers are created only for admins. Other users get nodes for applications
@@ -661,7 +661,7 @@ namespace NexusSpace
 
                     System.Drawing.Icon IC = Nexus.getIcon(APD.getApplicationName());
                     // Applications without their own icon fall back to the Nexus resource icon.
-                    if (IC == null) IC = (System.Drawing.Icon)Properties.Resources.Nexus;
+                    if (IC == null) IC = Properties.Resources.Nexus;
                     StructureIcon sti = new StructureIcon(Session);
                     sti.ZoomWhenActive = false;
                     sti.Picture = new BorderPicture(Session);
@@ -951,7 +951,7 @@ namespace NexusSpace
             DialogResult R = openFileDialog1.ShowDialog();
             if (R == DialogResult.OK)
             {
-                String ApplicationName = Utilities.getFileNameWithoutExtension((object)openFileDialog1.FileName);
+                String ApplicationName = Utilities.getFileNameWithoutExtension(openFileDialog1.FileName);
                 ApplicationDefinition AppDef = null;
                 foreach (iSaveable S in Nexus.Context.getSaveables())
                 {
@@ -968,7 +968,7 @@ namespace NexusSpace
                     AppDef = new ApplicationDefinition(Session, Nexus, DBGUIApp);
                     AppDef.setID("AppDef.Interface." + ApplicationName);
                     AppDef.ApplicationName = ApplicationName;
-                    Nexus.Context.save((iSaveable)AppDef);
+                    Nexus.Context.save(AppDef);
                 }
                 // Files under DllDir are stored relative to it. For example, DllDir "C:\Apps\" and
                 // file "C:\Apps\X.dll" store "X.dll". Any other path is stored in full.
@@ -1052,7 +1052,7 @@ namespace NexusSpace
                     node.addIcon(StateIcon);
 
                     System.Drawing.Icon IC = Nexus.getIcon(AppHelper.ApplicationName);
-                    if (IC == null) IC = (System.Drawing.Icon)Properties.Resources.Nexus;
+                    if (IC == null) IC = Properties.Resources.Nexus;
                     StructureIcon sti = new StructureIcon(Session);
                     sti.ZoomWhenActive = false;
                     sti.Picture = new BorderPicture(Session);
@@ -1138,7 +1138,7 @@ namespace NexusSpace
                 {
                     ArrayList AL = new ArrayList();
                     ArrayList TL = new ArrayList();
-                    TL.AddRange((ICollection)Nexus.Applications.Values);
+                    TL.AddRange(Nexus.Applications.Values);
                     SelectionManager SM = new SelectionManager(Session, DBGUIApp, true);
                     // AL receives the chosen target application. AL[0] is read directly after a
                     // successful selection.

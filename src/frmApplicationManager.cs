@@ -692,10 +692,10 @@ namespace NexusSpace
                 {
                     String Other = ((ApplicationLink)SN.Tag).SourceApplication;
                     if (tvApplications.getActiveNode() == null || ((ApplicationDefinition)tvApplications.getActiveNode().Tag).getApplicationName().ToUpper() == Other.ToUpper()) Other = ((ApplicationLink)SN.Tag).TargetApplication;
-                    ApplicationHelper appSource = Nexus.getApplicationHelper(Other);
-                    if (appSource != null)
+                    ApplicationHelper appOther = Nexus.getApplicationHelper(Other);
+                    if (appOther != null)
                     {
-                        String Caption = appSource.ApplicationName;
+                        String Caption = appOther.ApplicationName;
                         Caption += " (" + ((ApplicationLink)SN.Tag).SourceCaption.getTranslation();
                         Caption += " -> " + ((ApplicationLink)SN.Tag).TargetCaption.getTranslation();
                         Caption += ")";
@@ -720,10 +720,10 @@ namespace NexusSpace
                 {
                     String Other = ((ApplicationLink)SN.Tag).SourceApplication;
                     if (tvApplications.getActiveNode() == null || ((ApplicationDefinition)tvApplications.getActiveNode().Tag).getApplicationName().ToUpper() == Other.ToUpper()) Other = ((ApplicationLink)SN.Tag).TargetApplication;
-                    ApplicationHelper appTarget = Nexus.getApplicationHelper(Other);
-                    if (appTarget != null)
+                    ApplicationHelper appOther = Nexus.getApplicationHelper(Other);
+                    if (appOther != null)
                     {
-                        String Caption = appTarget.ApplicationName;
+                        String Caption = appOther.ApplicationName;
                         Caption += " (" + ((ApplicationLink)SN.Tag).SourceCaption.getTranslation();
                         Caption += " -> " + ((ApplicationLink)SN.Tag).TargetCaption.getTranslation();
                         Caption += ")";
